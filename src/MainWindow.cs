@@ -13,6 +13,7 @@ namespace LVKGenerator
         {
             // MessageLabel is null until this call loads the XAML layout.
             InitializeComponent();
+            DataContext = new MainViewModel();
         }
     }
 }
