@@ -242,7 +242,7 @@ namespace LVKGenerator
 
 
 
-                luminairedata = new IntensityDistribution(new CGammaSystem(), new CircularAngleList(new double[] { 0.0 }, Symmetries.VerticalAxis, true), new AngleList(sourceangles), Arrays.Expand(sourceintensities, 1), 1000, 1, Symmetries.VerticalAxis);
+                luminairedata = new IntensityDistribution(new CGammaSystem(), new CircularAngleList(new double[] { 0.0 }, Symmetries.VerticalAxis, true), new AngleList(sourceangles), Arrays.Expand(sourceintensities, sourceangles.Length), 1000, 1, Symmetries.VerticalAxis);
 
             }
             else
@@ -1124,6 +1124,10 @@ namespace LVKGenerator
             if (DimensionsAndPositionsOK())
             {
                 _luminousintensities = null;
+                // The intersections are recomputed before the raster check, so the check uses the
+                // new geometry.
+                Intersections = RecalcIntersections();
+                RunRasterCheck();
                 // The allowed range for each ratio is 0.05..20. Example: 4.5 × 7.2 × 3.0 gives
                 // 1.5, 2.4 and 0.625, all accepted. Width 20 at height 0.5 gives 40 and shows the
                 // warning.
@@ -1145,10 +1149,6 @@ namespace LVKGenerator
                 {
                     Message = "The aspect ratios of the room are too extreme.";
                 }
-                // The intersections are recomputed before the raster check, so the check uses the
-                // new geometry.
-                Intersections = RecalcIntersections();
-                RunRasterCheck();
 
 
 
