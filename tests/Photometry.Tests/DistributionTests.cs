@@ -15,17 +15,22 @@ namespace Photometry.Tests
 {
     public class DistributionTests
     {
-        private static readonly CircularAngleList CAngles = new CircularAngleList(new Utilities.Range(0, 360, 15, true, false).Steps, true);
-        private static readonly AngleList GAngles = new AngleList(new Utilities.Range(0, 180, 5).Steps);
+        internal static readonly CircularAngleList CAngles = new CircularAngleList(new Utilities.Range(0, 360, 15, true, false).Steps, true);
+        internal static readonly AngleList GAngles = new AngleList(new Utilities.Range(0, 180, 5).Steps);
 
-        private static double[,] Intensities(Func<double, double> intensity)
+        /// <summary>
+        /// intensity(γ) on every C plane.
+        /// </summary>
+        internal static double[,] Intensities(Func<double, double> intensity, CircularAngleList cangles = null, AngleList gangles = null)
         {
-            double[,] result = new double[CAngles.Count, GAngles.Count];
-            for (int i = 0; i < CAngles.Count; i++)
+            cangles = cangles ?? CAngles;
+            gangles = gangles ?? GAngles;
+            double[,] result = new double[cangles.Count, gangles.Count];
+            for (int i = 0; i < cangles.Count; i++)
             {
-                for (int j = 0; j < GAngles.Count; j++)
+                for (int j = 0; j < gangles.Count; j++)
                 {
-                    result[i, j] = intensity(GAngles[j]);
+                    result[i, j] = intensity(gangles[j]);
                 }
             }
             return result;
@@ -64,9 +69,9 @@ namespace Photometry.Tests
 
             Assert.Equal(4 * Math.PI, system.ComputeFlux(LuminousFluxComputations.Iris, CAngles, GAngles, Intensities(g => 1)), 9);
 
+            CircularAngleList plane = new CircularAngleList(new double[] { 0 }, true);
             AngleList lower = new AngleList(GAngles.Where(g => g <= 90));
-            double[,] cosine = Arrays.Expand(lower.Select(g => 10 * Math.Cos(Trigonometry.Rad(g))).ToArray(), lower.Count);
-            double flux = system.ComputeFlux(LuminousFluxComputations.Iris, new CircularAngleList(new double[] { 0 }, true), lower, cosine);
+            double flux = system.ComputeFlux(LuminousFluxComputations.Iris, plane, lower, Intensities(g => 10 * Math.Cos(Trigonometry.Rad(g)), plane, lower));
             Assert.Equal(10 * Math.PI, flux, 10 * Math.PI * 0.005);
         }
 

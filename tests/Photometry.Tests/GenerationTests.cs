@@ -16,14 +16,10 @@ namespace Photometry.Tests
         private static readonly RectangularRoom Room = new RectangularRoom(4.5, 7.2, 3.0);
         private static readonly Point Luminaire = new Point(2.25, 3.6, 1.5);
 
-        private static IntensityDistribution Uniform(CircularAngleList cangles, AngleList gangles, Func<double, double> intensity)
+        private static IntensityDistribution Distribution(Func<double, double> intensity, CircularAngleList cangles = null)
         {
-            double[] values = new double[cangles.Count * gangles.Count];
-            for (int i = 0; i < values.Length; i++)
-            {
-                values[i] = intensity(gangles[i % gangles.Count]);
-            }
-            return new IntensityDistribution(new CGammaSystem(), cangles, gangles, Arrays.Expand(values, gangles.Count), 1, 1, Symmetries.NoSymmetry);
+            cangles = cangles ?? DistributionTests.CAngles;
+            return new IntensityDistribution(new CGammaSystem(), cangles, DistributionTests.GAngles, DistributionTests.Intensities(intensity, cangles), 1, 1, Symmetries.NoSymmetry);
         }
 
         [Fact]
@@ -71,9 +67,7 @@ namespace Photometry.Tests
         [Fact]
         public void SceneSpreadsTheFluxOverTheFaces()
         {
-            IntensityDistribution distribution = Uniform(new CircularAngleList(new Utilities.Range(0, 360, 15, true, false).Steps, true), new AngleList(new Utilities.Range(0, 180, 5).Steps), g => 1);
-
-            Scene scene = new Scene(Room, 1.5, distribution, 1, 1);
+            Scene scene = new Scene(Room, 1.5, Distribution(g => 1), 1, 1);
 
             Assert.Equal(4 * Math.PI, scene.TotalDirectRoomFlux, 4 * Math.PI * 0.02);
             Assert.True(scene.MeanIlluminances[(int)FaceDirections.Bottom] > scene.MeanIlluminances[(int)FaceDirections.Back]);
@@ -82,11 +76,10 @@ namespace Photometry.Tests
         [Fact]
         public void DIN5040ClassFollowsTheShareOfFluxBelowTheHorizontal()
         {
-            CircularAngleList cangles = new CircularAngleList(new double[] { 0 }, true);
-            AngleList gangles = new AngleList(new Utilities.Range(0, 180, 5).Steps);
+            CircularAngleList plane = new CircularAngleList(new double[] { 0 }, true);
 
-            Assert.Equal("A (direct)", LuminaireClassification.DIN5040Classification(Uniform(cangles, gangles, g => g <= 90 ? Math.Cos(Trigonometry.Rad(g)) : 0), true));
-            Assert.Equal("E", LuminaireClassification.DIN5040Classification(Uniform(cangles, gangles, g => g > 90 ? 1 : 0), false));
+            Assert.Equal("A (direct)", LuminaireClassification.DIN5040Classification(Distribution(g => g <= 90 ? Math.Cos(Trigonometry.Rad(g)) : 0, plane), true));
+            Assert.Equal("E", LuminaireClassification.DIN5040Classification(Distribution(g => g > 90 ? 1 : 0), false));
         }
     }
 }
