@@ -29,6 +29,7 @@ namespace Photometry.Raytracing
             {
                 Surface face = room.Surfaces[k];
                 List<Point> raster = face.RasterPoints;
+                Vector normal = face.Normal;
                 double sum = 0;
                 foreach (Point point in raster)
                 {
@@ -36,7 +37,7 @@ namespace Photometry.Raytracing
                     {
                         // E = I · |cos ε| / r², with I in the direction from the luminaire to the point.
                         Vector v = new Vector(luminaire, point);
-                        double cos = Math.Abs(Math.Cos(Vector.IntersectionAngleRad(v, face.Normal)));
+                        double cos = Math.Abs(Math.Cos(Vector.IntersectionAngleRad(v, normal)));
                         sum += distribution[v.Phi, v.Theta] * cos / (v.r * v.r);
                     }
                 }
