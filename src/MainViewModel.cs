@@ -640,7 +640,7 @@ namespace LVKGenerator
             }
             catch (Exception e)
             {
-                string meldung = e.Message;
+                Message = "Error generating LDT-File: " + e.Message;
             }
 
         }
@@ -1091,10 +1091,12 @@ namespace LVKGenerator
 
 
         /// <summary>
-        /// Any change of a range reruns the raster check against the current Intersections.
+        /// Any change of a range retraces the Intersections on the new grid and reruns the raster
+        /// check against them.
         /// </summary>
         private void Range_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            Intersections = RecalcIntersections();
             RunRasterCheck();
         }
 
