@@ -283,7 +283,7 @@ namespace LVKGenerator
             // Takes the two neighbouring grid angles on each axis and interpolates bilinearly over
             // the patch of their four intensities.
             var thetapoints = (from x in intensitydata.AzimuthAngles.GetNeighbourAngles(theta, 2) select x.Item1).ToArray();
-            var phipoints = (from x in intensitydata.AzimuthAngles.GetNeighbourAngles(phi, 2) select x.Item1).ToArray();
+            var phipoints = (from x in intensitydata.PolarAngles.GetNeighbourAngles(phi, 2) select x.Item1).ToArray();
 
             double px = (theta - thetapoints[0]) / (thetapoints[1] - thetapoints[0]);
             double py = (phi - phipoints[0]) / (phipoints[1] - phipoints[0]);
@@ -943,9 +943,9 @@ namespace LVKGenerator
 
             LVKGeneratorTimer.Stop();
 
-            // This is set even when the check fails. It is only ever set to true here, so Compute
-            // skips the explicit check on every later run.
-            limitschecked = true;
+            // Only a passed check is remembered, so Compute skips the explicit check until the
+            // next check fails.
+            limitschecked = result;
             if (!result)
             {
                 Message = "The DIN 5035-6 grid doesn't lie completely within the grid of the intensity distribution";
