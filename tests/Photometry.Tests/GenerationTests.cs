@@ -14,7 +14,6 @@ namespace Photometry.Tests
     public class GenerationTests
     {
         private static readonly RectangularRoom Room = new RectangularRoom(4.5, 7.2, 3.0);
-        private static readonly Point Luminaire = new Point(2.25, 3.6, 1.5);
 
         private static IntensityDistribution Distribution(Func<double, double> intensity, CircularAngleList cangles = null)
         {
@@ -34,11 +33,9 @@ namespace Photometry.Tests
             {
                 foreach (double g in grange.Steps)
                 {
-                    Point point = null;
-                    Surface surface = null;
-                    new Ray(Luminaire, Vector.FromPolarCoordinates(new double[] { 1, g, c })).IntersectionRay(Room, ref point, ref surface);
-                    Vector light = new Vector(Luminaire, point);
-                    flat[index++] = 100 * light.r * light.r / Math.Abs(Math.Cos(Vector.IntersectionAngleRad(light, surface.Normal)));
+                    var hit = RaytracingTests.Trace(Room, g, c);
+                    Vector light = new Vector(RaytracingTests.Luminaire, hit.point);
+                    flat[index++] = 100 * light.r * light.r / Math.Abs(Math.Cos(Vector.IntersectionAngleRad(light, hit.surface.Normal)));
                 }
             }
 

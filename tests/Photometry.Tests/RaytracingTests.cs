@@ -6,9 +6,9 @@ namespace Photometry.Tests
 {
     public class RaytracingTests
     {
-        private static readonly Point Luminaire = new Point(2.25, 3.6, 1.5);
+        internal static readonly Point Luminaire = new Point(2.25, 3.6, 1.5);
 
-        private static (Point point, Surface surface) Trace(RectangularRoom room, double gamma, double c)
+        internal static (Point point, Surface surface) Trace(RectangularRoom room, double gamma, double c)
         {
             Point point = null;
             Surface surface = null;
