@@ -250,7 +250,7 @@ namespace LVKGenerator
   
 
                 luminairedata = ldt.IntensityDistribution;
-                double totallumfluck = (double)ldt.TotalLuminousFlux;
+                double totallumfluck = ldt.TotalLuminousFlux;
                 double lightoutputratio = ldt.IntensityDistribution.TotalFlux;
                 // Rescales the stored relative distribution so that its flux equals the file's
                 // total luminous flux.
@@ -263,7 +263,7 @@ namespace LVKGenerator
             Scene scene = new Scene(ComputeRoom, LuminairePosition.Z, luminairedata, 1, 1);
 
             // Verhältnis Raumfluss zu Lampenfluss
-            roomflux = (double)scene.TotalDirectRoomFlux;
+            roomflux = scene.TotalDirectRoomFlux;
             lampflux = luminairedata.TotalFlux;
 
             // The ratio of the direct flux reaching the room to the lamp flux.
@@ -288,10 +288,10 @@ namespace LVKGenerator
             double px = (theta - thetapoints[0]) / (thetapoints[1] - thetapoints[0]);
             double py = (phi - phipoints[0]) / (phipoints[1] - phipoints[0]);
 
-            Point p1 = new Point((double)thetapoints[0], (double)phipoints[0], (double)intensitydata[thetapoints[0], phipoints[0]]);
-            Point p2 = new Point((double)thetapoints[1], (double)phipoints[0], (double)intensitydata[thetapoints[1], phipoints[0]]);
-            Point p3 = new Point((double)thetapoints[0], (double)phipoints[1], (double)intensitydata[thetapoints[0], phipoints[1]]);
-            Point p4 = new Point((double)thetapoints[1], (double)phipoints[1], (double)intensitydata[thetapoints[1], phipoints[1]]);
+            Point p1 = new Point(thetapoints[0], phipoints[0], intensitydata[thetapoints[0], phipoints[0]]);
+            Point p2 = new Point(thetapoints[1], phipoints[0], intensitydata[thetapoints[1], phipoints[0]]);
+            Point p3 = new Point(thetapoints[0], phipoints[1], intensitydata[thetapoints[0], phipoints[1]]);
+            Point p4 = new Point(thetapoints[1], phipoints[1], intensitydata[thetapoints[1], phipoints[1]]);
 
             Surface s = new Surface(p1, p2, p3, p4);
             Point result = s.BilinearInterpolation(theta, phi);
@@ -545,8 +545,8 @@ namespace LVKGenerator
                 // the start of Compute. scaling must already be reset at that point.
                 var intensities = Arrays.Expand<double>(LuminousIntensities, GRange.Steps.Count);
 
-                CircularAngleList Cvalues = new CircularAngleList(CRange.Steps.Cast<double>().ToList(),true);
-                AngleList Gvalues = new AngleList(GRange.Steps.Cast<double>().ToList());
+                CircularAngleList Cvalues = new CircularAngleList(CRange.Steps,true);
+                AngleList Gvalues = new AngleList(GRange.Steps);
 
                 // Radiale Lichtstärkeverteilung
                 CGammaSystem cgamma = new CGammaSystem();
@@ -889,7 +889,7 @@ namespace LVKGenerator
             {
                 var raster = Point.CalcMinMax(Intersections[face]);
 
-                var limits = ((Surface)face).DIN12464RasterLimits;
+                var limits = face.DIN12464RasterLimits;
                 // Orientierung der Face ermitteln
 
 
