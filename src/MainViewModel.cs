@@ -228,7 +228,7 @@ namespace LVKGenerator
             if (ldt == null)
             {
 
-                double[] sourceangles = new double[] { 0, 5, 10, 15, upperlimit, 25, 30, 35, 40, 45, 50, 55, 60, 65, 70, 75, 80, 85, 90 };
+                double[] sourceangles = new double[] { 0, 5, 10, 15, 20, 25, 30, 35, 40, 45, 50, 55, 60, 65, 70, 75, 80, 85, 90 };
                 double[] sourceintensities = new double[sourceangles.Length];
                 double lightoutput = 40;
 
