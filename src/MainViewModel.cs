@@ -250,11 +250,11 @@ namespace LVKGenerator
   
 
                 luminairedata = ldt.IntensityDistribution;
-                double totallumfluck = ldt.TotalLuminousFlux;
-                double lightoutputratio = ldt.IntensityDistribution.TotalFlux;
+                double totalluminousflux = ldt.TotalLuminousFlux;
+                double distributionflux = ldt.IntensityDistribution.TotalFlux;
                 // Rescales the stored relative distribution so that its flux equals the file's
                 // total luminous flux.
-                double scalingvalue = totallumfluck / lightoutputratio;
+                double scalingvalue = totalluminousflux / distributionflux;
                 luminairedata = ldt.IntensityDistribution * scalingvalue;
             }
             
@@ -684,10 +684,10 @@ namespace LVKGenerator
 
 
                 // Cosinus des Einfallswinkels zur Flächennormalen
-                double cos_trapezoid = Math.Abs(Math.Cos(phi));
+                double cosincidence = Math.Abs(Math.Cos(phi));
 
                 // Nenner 
-                double denumerator = radiussquared / cos_trapezoid;
+                double denominator = radiussquared / cosincidence;
 
 
                 // intialisieren der Skalierungsvariable im ersten Wert
@@ -703,10 +703,10 @@ namespace LVKGenerator
                     // set illuminance. Example: E = 100 lx, first ray hitting its surface head-on
                     // at r = 2.5 gives scaling = 100, so I = 625. A ray at r = 5 with cos = 0.5
                     // gives I = 25 / 0.5 * 100 = 5000, and 5000 * 0.5 / 25 = 100 lx again.
-                    scaling = Illuminance * squaredlength / denumerator;
+                    scaling = Illuminance * squaredlength / denominator;
                 }
 
-                retvalue = denumerator * scaling;
+                retvalue = denominator * scaling;
 
             }
             catch (Exception e)
@@ -876,7 +876,7 @@ namespace LVKGenerator
 
         private bool CheckRasterAndLVKLimits( bool throwmessage = true)
         {
-            bool checkfailed = true;
+            bool checkpassed = true;
 
             bool result = true;
             Stopwatch LVKGeneratorTimer = Stopwatch.StartNew();
@@ -887,9 +887,9 @@ namespace LVKGenerator
             // surface is ignored, because all its points share one coordinate there.
             foreach (var face in Intersections.Keys.ToList())
             {
-                var raster = Point.CalcMinMax(Intersections[face]);
+                var lvklimits = Point.CalcMinMax(Intersections[face]);
 
-                var limits = face.DIN12464RasterLimits;
+                var rasterlimits = face.DIN12464RasterLimits;
                 // Orientierung der Face ermitteln
 
 
@@ -898,39 +898,39 @@ namespace LVKGenerator
                     case FaceDirections.Top:
 
                         // Prüfe x,y
-                        checkfailed = CheckLimits(limits, raster, 2); // Ignore z
-                        if (!checkfailed)
+                        checkpassed = CheckLimits(rasterlimits, lvklimits, 2); // Ignore z
+                        if (!checkpassed)
                             result = false;
                         break;
                     case FaceDirections.Bottom:
                         // Prüfe x,y
-                        checkfailed = CheckLimits(limits, raster, 2); // Ignore z                          
-                        if (!checkfailed)
+                        checkpassed = CheckLimits(rasterlimits, lvklimits, 2); // Ignore z                          
+                        if (!checkpassed)
                             result = false;
                         break;
                     case FaceDirections.Front:
                         // Prüfe x,z
-                        checkfailed = CheckLimits(limits, raster, 1); // Ignore y
-                        if (!checkfailed)
+                        checkpassed = CheckLimits(rasterlimits, lvklimits, 1); // Ignore y
+                        if (!checkpassed)
                             result = false;
                         break;
                     case FaceDirections.Back:
                         // Prüfe x,z
-                        checkfailed = CheckLimits(limits, raster, 1); // Ignore y                       
-                        if (!checkfailed)
+                        checkpassed = CheckLimits(rasterlimits, lvklimits, 1); // Ignore y                       
+                        if (!checkpassed)
                             result = false;
                         break;
                     case FaceDirections.Left:
                         // Prüfe y,z
-                        checkfailed = CheckLimits(limits, raster, 0); // Ignore x
+                        checkpassed = CheckLimits(rasterlimits, lvklimits, 0); // Ignore x
                      
-                        if (!checkfailed)
+                        if (!checkpassed)
                             result = false;
                         break;
                     case FaceDirections.Right:
                         // Prüfe y,z
-                        checkfailed = CheckLimits(limits, raster, 0); // Ignore x            
-                        if (!checkfailed)
+                        checkpassed = CheckLimits(rasterlimits, lvklimits, 0); // Ignore x            
+                        if (!checkpassed)
                             result = false;
                         break;
 
